@@ -15,5 +15,6 @@ namespace BehaviorTree
         Reference,
         Dictionary,
         Complex,
+        Var = Reference,
     }
 }

@@ -11,4 +11,11 @@ namespace BehaviorTree
         IBVariable GetReference();
         MethodResult CallMethod(Blackboard blackboard, string method, ref IBValue returnVal, params IBValue[] parameters);
     }
+
+    /// <summary>
+    /// Marks a value that stands for a variable; GetReference gives that variable.
+    /// </summary>
+    public interface IBRefValue : IBValue
+    {
+    }
 }
