@@ -73,9 +73,7 @@ namespace BehaviorTree
 			}
 			IBValue convVal = value.ConvertTo(GetTypeID());
 			if (convVal != null) {
-				// Casts the original value, not convVal, so a non-Bool value that converts throws
-				// InvalidCastException here.
-				return val == ((BoolValue)value).Value;
+				return val == ((BoolValue)convVal).Value;
 			}
 			return false;
 		}
@@ -331,12 +329,11 @@ namespace BehaviorTree
 
 		public IBValue ConvertTo(int typeID) {
 			switch (typeID) {
-			// Returns null when the text does not parse, which callers must treat as a failed
-			// conversion.
-			case (int)BType.Bool: return BoolValue.Parse(val);
-			case (int)BType.Int: return IntValue.Parse(val);
-			case (int)BType.Long: return LongValue.Parse(val);
-			case (int)BType.Float: return FloatValue.Parse(val);
+			// Returns Const.Null when the text does not parse, as a failed conversion.
+			case (int)BType.Bool: return (IBValue)BoolValue.Parse(val) ?? Const.Null;
+			case (int)BType.Int: return (IBValue)IntValue.Parse(val) ?? Const.Null;
+			case (int)BType.Long: return (IBValue)LongValue.Parse(val) ?? Const.Null;
+			case (int)BType.Float: return (IBValue)FloatValue.Parse(val) ?? Const.Null;
 			case (int)BType.String: return this;
 			}
 			return null;

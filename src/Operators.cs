@@ -290,7 +290,7 @@ namespace BehaviorTree
 
             // convert the given value to operand1's type
             IBValue operand2 = value.ConvertTo(operand1.GetTypeID());
-            if (operand2 == null)
+            if (operand2 == null || operand2 is NullValue)
             {
                 // conversion failed and throw.
                 exceptionMessage = string.Format("Cannot cast operand2 to operand1 type (@{0}): Name={1} Value={2}", nodeName, name, value.ToString());

@@ -40,4 +40,21 @@ public class OperatorsTests
         Assert.Equal(OpResult.Exception, AddVarNumber(board, "my:Name", new IntValue(1), 1, "n", ref msg));
         Assert.StartsWith("Variable expr must be numeric type", msg);
     }
+
+    [Fact]
+    public void TextThatDoesNotConvertIsAnExceptionNotAThrow()
+    {
+        var board = BlackboardTests.Board();
+        string msg = null;
+        Assert.Equal(OpResult.Exception, AreEqual(board, "my:Int", "abc", "n", ref msg));
+        Assert.StartsWith("Both values are not compatible. (@n): ", msg);
+        msg = null;
+        Assert.Equal(OpResult.Exception, CompareNumber(board, "my:Int", "abc", CompareOp.Greater, "n", ref msg));
+        Assert.StartsWith("Both values are not compatible. (@n): ", msg);
+        msg = null;
+        Assert.Equal(OpResult.Exception, AddNumber(board, new IntValue(5), new TextValue("abc"), 1, out IBValue sum, "n", ref msg));
+        Assert.StartsWith("Both values are not compatible. (@n): ", msg);
+        Assert.Equal(OpResult.Exception, AddVarNumber(board, "my:Int", new TextValue("abc"), 1, "n", ref msg));
+        Assert.StartsWith("Cannot cast operand2 to operand1 type (@n)", msg);
+    }
 }

@@ -34,4 +34,13 @@ public class ValueTests
         Assert.Null(NullValue.Parse("Null"));
         Assert.Null(IntValue.Parse("x"));
     }
+
+    [Fact]
+    public void FindComparesABoolEntryWithANumber()
+    {
+        var board = new Blackboard();
+        board.SetVar("flags", new DictionaryVariable(new Dictionary<string, IBValue> { { "a", Const.True } }));
+        board.SetValueAsVar("one", new IntValue(1));
+        Assert.Equal("a", board.GetValueFromExpr("flags::Find({$one$})").ToString());
+    }
 }
