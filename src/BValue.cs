@@ -72,7 +72,7 @@ namespace BehaviorTree
 				return ToString() == ((StringValue)value).Value;
 			}
 			IBValue convVal = value.ConvertTo(GetTypeID());
-			if (convVal != null) {
+			if (convVal is BoolValue) {
 				return val == ((BoolValue)convVal).Value;
 			}
 			return false;
@@ -137,7 +137,7 @@ namespace BehaviorTree
 			case (int)BType.String: return ToString() == ((StringValue)value).Value;
 			}
 			IBValue convVal = value.ConvertTo(GetTypeID());
-			return convVal != null ? val == ((IntValue)value).Value : false;
+			return convVal is IntValue ? val == ((IntValue)convVal).Value : false;
 		}
 
 		public override string ToString() {
@@ -196,7 +196,7 @@ namespace BehaviorTree
 			case (int)BType.String: return ToString() == ((StringValue)value).Value;
 			}
 			IBValue convVal = value.ConvertTo(GetTypeID());
-			return convVal != null ? val == ((LongValue)value).Value : false;
+			return convVal is LongValue ? val == ((LongValue)convVal).Value : false;
 		}
 
 		public override string ToString() {
@@ -256,7 +256,7 @@ namespace BehaviorTree
 			case (int)BType.String: return ToString() == ((StringValue)value).Value;
 			}
 			IBValue convVal = value.ConvertTo(GetTypeID());
-			return convVal != null ? val == ((FloatValue)value).Value : false;
+			return convVal is FloatValue ? val == ((FloatValue)convVal).Value : false;
 		}
 
 		public override string ToString() {
@@ -320,7 +320,7 @@ namespace BehaviorTree
 			case (int)BType.String: return val == value.ToString();
 			}
 			IBValue convVal = value.ConvertTo(GetTypeID());
-			return convVal != null ? val == ((StringValue)value).Value : false;
+			return convVal is StringValue ? val == ((StringValue)convVal).Value : false;
 		}
 
 		public override string ToString() {

@@ -86,7 +86,8 @@ namespace BehaviorTree
 			executionStates [currentDepth].result = result;
 			// Clearing the child slot lets the parent, which reads it next, see the returned
 			// result in its own slot and start fresh children.
-			executionStates [currentDepth + 1].Reset ();
+			if (currentDepth + 1 < MAX_DEPTH)
+				executionStates [currentDepth + 1].Reset ();
 			flowCtrl = FlowControl.Return;
 			return flowCtrl;
 		}
@@ -95,7 +96,8 @@ namespace BehaviorTree
 		{
 			returnedNode = executionStates [currentDepth].node;
 			executionStates [currentDepth].result = result;
-			executionStates [currentDepth + 1].Reset ();
+			if (currentDepth + 1 < MAX_DEPTH)
+				executionStates [currentDepth + 1].Reset ();
 			flowCtrl = FlowControl.ReturnAndSuspend;
 			return flowCtrl;
 		}

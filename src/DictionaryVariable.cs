@@ -5,6 +5,7 @@ namespace BehaviorTree
     public class DictionaryVariable : IBVariable, IBRefValue
     {
         private Dictionary<string, IBValue> values;
+        private static readonly System.Random ran = new System.Random();
 
         public string Name { get; set; }
         public ICollection<string> Keys { get { return values.Keys; } }
@@ -148,7 +149,6 @@ namespace BehaviorTree
                     returnVal = Const.Null;
                     return MethodResult.OK;
                 }
-                System.Random ran = new System.Random();
                 // Next() is never negative, so the remainder is a valid index; with 3 keys, 7 % 3
                 // picks index 1.
                 returnVal = new StringValue(keyList[ran.Next() % keyList.Count]);

@@ -31,7 +31,7 @@ namespace BehaviorTree
         public IBValue GetProperty(string property) { return Const.Null; }
         public IBValue GetProperty(string property, int typeID) { return Const.Null; }
 
-        public IBValue SetValue(IBValue value) { return this.value = value; }
+        public IBValue SetValue(IBValue value) { if (value is IBRefValue) throw new System.SystemException("PrimitiveVariable only hold value type."); return this.value = value; }
 
         public IBValue SetProperty(string property, IBValue value) { return Const.Null; }
 

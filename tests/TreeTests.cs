@@ -66,6 +66,13 @@ public class TreeTests
         Assert.Equal(1, suspender.Runs);
         Assert.True(context.GetCurrentNodeState().result);
 
+        // The last two nodes stand at depth 9, the deepest slot.
+        Node deep = Tree(new SequenceNode(), new ScriptNode(c => c.ReturnAndSuspend(true)), new TrueNode());
+        for (int depth = 8; depth > 0; depth--) deep = Tree(new SequenceNode(), deep);
+        var deepContext = Executor<Context>.CreateContext(deep);
+        Assert.Equal(FlowControl.ReturnAndSuspend, Executor<Context>.Run(deepContext));
+        Assert.Equal(FlowControl.Finish, Executor<Context>.Run(deepContext));
+
         var failing = Executor<Context>.CreateContext(Tree(new SequenceNode(), new ScriptNode(c => c.Exception("boom")), new TrueNode()));
         Assert.Equal(FlowControl.Exception, Executor<Context>.Run(failing));
         Assert.Equal(FlowControl.Exception, Executor<Context>.Run(failing));

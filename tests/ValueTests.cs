@@ -23,6 +23,8 @@ public class ValueTests
                 if (i > 0 || j < 4)
                     Assert.True(values[i].Equals(values[j].ConvertTo(values[i].GetTypeID())), types[i] + " " + types[j]);
         Assert.True(values[4].Equals(values[3]));
+        for (int i = 0; i < 5; i++)
+            Assert.False(values[i].Equals(Const.Null), types[i]);
         Assert.True(Const.Null.Equals(Const.Null.ConvertTo((int)BType.Int)));
         Assert.False(new IntValue(2).Equals(Const.True.ConvertTo((int)BType.Int)));
         Assert.Equal(0, ((IntValue)new FloatValue(-0.9f).ConvertTo((int)BType.Int)).Value);
