@@ -383,11 +383,11 @@ namespace BehaviorTree
 		public int GetTypeID() { return (int)BType.Reference; }
 
 		public bool Equals(IBValue value) {
-			IBRefValue refMe = value as IBRefValue;
-			if (refMe != null) {
+			IBRefValue refValue = value as IBRefValue;
+			if (refValue != null) {
 				// Both sides are dereferenced and their current values compared, so two refs to
 				// different variables with equal values are equal.
-				return val.GetValue().Equals(refMe.GetReference().GetValue());
+				return val.GetValue().Equals(refValue.GetReference().GetValue());
 			}
 			return val.GetValue().Equals(value);
 		}

@@ -368,20 +368,20 @@ namespace BehaviorTree
                 return OpResult.Exception;
             }
 
-            bool overflow = false;
+            bool added = false;
             switch (v1.GetTypeID())
             {
                 case (int)BType.Int:
                     addedValue = new IntValue(((IntValue)v1).Value + ((IntValue)v2).Value * sign);
-                    overflow = true;
+                    added = true;
                     break;
                 case (int)BType.Long:
                     addedValue = new LongValue(((LongValue)v1).Value + ((LongValue)v2).Value * sign);
-                    overflow = true;
+                    added = true;
                     break;
                 case (int)BType.Float:
                     addedValue = new FloatValue(((FloatValue)v1).Value + ((FloatValue)v2).Value * sign);
-                    overflow = true;
+                    added = true;
                     break;
                 default:
                     addedValue = Const.Null;
@@ -390,7 +390,7 @@ namespace BehaviorTree
 
             // True whenever one of the three numeric cases produced addedValue; other types give
             // False.
-            return overflow ? OpResult.True : OpResult.False;
+            return added ? OpResult.True : OpResult.False;
         }
     }
 }
